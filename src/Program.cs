@@ -86,7 +86,11 @@ namespace spuninst
                     catch (Exception) { }
                 }
             }
-            catch (Exception) { } // Do nothing.
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("Error: " + e.Message);
+                Environment.ExitCode = 1;
+            }
         }
     }
 }

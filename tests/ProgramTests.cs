@@ -15,6 +15,8 @@ namespace spuninst.Tests
 
         private readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
+        private int exitCode;
+
         public ProgramTests()
         {
             Directory.CreateDirectory(Path.Combine(root, "_app_bin", "sub"));
@@ -49,6 +51,7 @@ namespace spuninst.Tests
             {
                 string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
+                exitCode = process.ExitCode;
                 return output;
             }
         }
@@ -100,11 +103,12 @@ namespace spuninst.Tests
         }
 
         [Fact]
-        public void NoFarmPrintsAndDeletesNothing()
+        public void NoFarmFailsAndDeletesNothing()
         {
             File.WriteAllText(AppBin(ProductAssemblies[0]), "");
 
             Assert.Equal("", Run(false, null));
+            Assert.Equal(1, exitCode);
             Assert.True(File.Exists(AppBin(ProductAssemblies[0])));
         }
     }
