@@ -10,10 +10,10 @@ namespace spuninst
         {
             try
             {
-                SPWebService contentService = SPWebService.AdministrationService;
+                SPWebService adminService = SPWebService.AdministrationService;
 
                 SPAdministrationWebApplication adminApp =
-                    contentService.WebApplications.GetValue<SPAdministrationWebApplication>("");
+                    adminService.WebApplications.GetValue<SPAdministrationWebApplication>("");
                 SPApplicationPool appPool = adminApp.ApplicationPool;
 
                 System.Collections.Generic.Dictionary<SPUrlZone, SPIisSettings> settings = adminApp.IisSettings;
