@@ -14,10 +14,8 @@ namespace spuninst
 
                 SPAdministrationWebApplication adminApp =
                     adminService.WebApplications.GetValue<SPAdministrationWebApplication>("");
-                SPApplicationPool appPool = adminApp.ApplicationPool;
 
-                System.Collections.Generic.Dictionary<SPUrlZone, SPIisSettings> settings = adminApp.IisSettings;
-                SPIisSettings iisSettings = settings[SPUrlZone.Default];
+                SPIisSettings iisSettings = adminApp.IisSettings[SPUrlZone.Default];
                 // The Default zone's IIS folder plus _app_bin gives the private assembly folder;
                 // the trailing separator lets a file name be appended directly.
                 string webPath = iisSettings.Path.ToString() + "\\_app_bin\\";

@@ -12,10 +12,6 @@ namespace Microsoft.SharePoint.Administration
         Default
     }
 
-    public class SPApplicationPool
-    {
-    }
-
     public class SPIisSettings
     {
         public DirectoryInfo Path { get; internal set; }
@@ -23,8 +19,6 @@ namespace Microsoft.SharePoint.Administration
 
     public class SPAdministrationWebApplication
     {
-        public SPApplicationPool ApplicationPool { get; internal set; }
-
         public Dictionary<SPUrlZone, SPIisSettings> IisSettings { get; internal set; }
     }
 
@@ -54,7 +48,6 @@ namespace Microsoft.SharePoint.Administration
                 }
 
                 SPAdministrationWebApplication adminApp = new SPAdministrationWebApplication();
-                adminApp.ApplicationPool = new SPApplicationPool();
                 adminApp.IisSettings = new Dictionary<SPUrlZone, SPIisSettings>();
                 adminApp.IisSettings[SPUrlZone.Default] = new SPIisSettings { Path = new DirectoryInfo(iisPath) };
 
